@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class ChangerTimes : MonoBehaviour
+{
+    public float changeTime = 5f;
+    public float resetTime = 0.2f;
+
+    public static ChangerTimes Instance { get; private set; }
+
+    public List<IChanger> changers = new List<IChanger>();
+
+    /// <summary>
+    /// The returned index is the token for Unsubrscribe; entries are only set to null, never
+    /// removed, so the indices stay valid.
+    /// </summary>
+    public int Subrscribe(IChanger changer)
+    {
+        changers.Add(changer);
+        return changers.Count - 1;
+    }
+
+    public void Unsubrscribe(int changer)
+    {
+        changers[changer] = null;
+    }
+
+    private void Awake()
+    {
+        Instance = this;
+    }
+
+    public void WaterCollected()
+    {
+        // Null entries are unsubscribed slots and are skipped.
+        foreach (IChanger changer in changers)
+        {
+            if (changer != null)
+            {
+                changer.ResetMovement();
+            }
+        }
+    }
+}

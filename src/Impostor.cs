@@ -1,0 +1,48 @@
+using UnityEngine;
+
+[ExecuteAlways]
+public class Impostor : MonoBehaviour
+{
+    [SerializeField] private SpriteRenderer parent;
+
+    Changer changer;
+
+    private SpriteRenderer _sr;
+
+    private void Awake()
+    {
+        
+    }
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        // In play mode the imposter hides itself, yet the code below still runs and copies its
+        // sprite and final values onto the parent Changer.
+        if (Application.isPlaying)
+        {
+            gameObject.SetActive(false);
+        }
+
+        _sr = GetComponent<SpriteRenderer>();
+
+        _sr.sprite = parent.sprite;
+
+        changer = parent.gameObject.GetComponent<Changer>();
+        changer.finalPosition = transform.localPosition;
+        // The imposter's scale is multiplied into the current finalScale part by part, so with
+        // finalScale (1,1) and an imposter scale of (2,3) the result is (2,3).
+        changer.finalScale = changer.finalScale.MultParts(transform.localScale);
+        changer.finalRotation = transform.rotation.eulerAngles.z;
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        if (Application.isPlaying)
+        {
+            gameObject.SetActive(false);
+            return;
+        }
+    }
+}

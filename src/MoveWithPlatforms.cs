@@ -1,0 +1,43 @@
+using UnityEngine;
+
+/// <summary>
+/// Meant to track the moving platform under the character; only exit clears the reference here.
+/// </summary>
+public class MoveWithPlatforms : MonoBehaviour
+{
+    private ReferenceVelocity refVel;
+    private Rigidbody2D _rb;
+
+    private void Awake()
+    {
+        _rb = GetComponent<Rigidbody2D>();
+    }
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+
+    public void OnFloorEnter(Collider2D other)
+    {
+        int layer = other.gameObject.layer;
+        LayerMask.NameToLayer("MovingPlatform");
+    }
+
+    public void OnFloorExit(Collider2D other)
+    {
+        // The layer is looked up by name each call; it must exist in the project layers or the
+        // comparison never matches.
+        if (other.gameObject.layer == LayerMask.NameToLayer("MovingPlatform"))
+        {
+            refVel = null;
+        }
+    }
+}
