@@ -30,6 +30,18 @@ public class ChangerTimes : MonoBehaviour
         Instance = this;
     }
 
+    /// <summary>
+    /// Unsubscribes the changers of the scene that was left, keeping their slots as Unsubrscribe does;
+    /// the new scene's subscribe in their Start.
+    /// </summary>
+    public void OnSceneChange()
+    {
+        for (int i = 0; i < changers.Count; i++)
+        {
+            Unsubrscribe(i);
+        }
+    }
+
     public void WaterCollected()
     {
         // Null entries are unsubscribed slots and are skipped.

@@ -3,63 +3,15 @@ using UnityEngine.SceneManagement;
 using System.Collections;
 using System.Collections.Generic;
 
-public class GameController : MonoBehaviour
+public partial class GameController : MonoBehaviour
 {
-    public Vector2 RespawnPos = Vector2.zero;
     public static GameController _instance;
 
     [SerializeField] string loadingScene;
 
-    int deathCount = 0;
-    int waterCount = 0;
-   
-    public static GameController Instance { get => _instance; }
-
-    private void Awake()
-    {
-        // A second controller leaves the existing instance in place but is not itself destroyed,
-        // so it stays in the scene.
-        if (_instance != null)
-        {
-            return;
-        }
-        else
-        {
-            _instance = this;
-            // Persists across loads, so death and water counts survive scene changes.
-            DontDestroyOnLoad(gameObject);
-        }
-    }
-
     // Update is called once per frame
     void Update()
     {
-    }
-
-    public void Respawn(GameObject gameObject)
-    {
-        gameObject.transform.position = RespawnPos;
-    }
-
-
-    public void AddDeath()
-    {
-        deathCount++;
-    }    
-
-    public void AddWater()
-    {
-        waterCount++;
-    }
-
-    public int GetDeaths()
-    {
-        return deathCount;
-    }
-
-    public int GetWaterCount()
-    {
-        return waterCount;
     }
 
     public void LoadScene(string sceneName)

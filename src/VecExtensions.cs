@@ -53,6 +53,30 @@ public static class VecExtensions
         return new Vector2(vec.x, vec.y);
     }
 
+    public static Vector3 ToVec3(this Vector2 vec, float z)
+    {
+        return new Vector3(vec.x, vec.y, z);
+    }
+
+    public static Vector3 WithZ(this Vector3 vec, float z)
+    {
+        vec.z = z;
+        return vec;
+    }
+
+    /// <summary>
+    /// Part-by-part product, e.g. (1,2) by (3,4) gives (3,8).
+    /// </summary>
+    public static Vector2 MultParts(this Vector2 vec, Vector2 other)
+    {
+        return new Vector2(vec.x * other.x, vec.y * other.y);
+    }
+
+    public static Vector3 MultParts(this Vector3 vec, Vector3 other)
+    {
+        return new Vector3(vec.x * other.x, vec.y * other.y, vec.z * other.z);
+    }
+
     /// <summary>
     /// The angle is in radians; magnitude 2 at π/2 gives (0, 2).
     /// </summary>
