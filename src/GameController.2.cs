@@ -38,21 +38,19 @@ public partial class GameController : MonoBehaviour
             // Throws if the starting scene has no Checkpoint; the initial spawn is the first one
             // found.
             RespawnPos = FindObjectsOfType<Checkpoint>()[0].transform.position.ToVec2();
+            // Only the kept instance follows scene changes; a duplicate has no player to place.
+            SceneManager.activeSceneChanged += OnActiveSceneChanged;
         }
         else
         {
             Destroy(gameObject);
         }
-
-        // Also runs on duplicates about to be destroyed, which then receive scene-change callbacks
-        // too.
-        SceneManager.activeSceneChanged += OnActiveSceneChanged;
     }
 
     private void OnActiveSceneChanged(Scene previous, Scene next)
     {
-        // Compares names from the 13th character on; names shorter than 12 characters throw.
-        currentScene = Array.FindIndex(levels, (string level) => level.Substring(12) == next.name.Substring(12));
+        // Compares whole names; a scene that is not a level gives -1.
+        currentScene = Array.FindIndex(levels, (string level) => level == next.name);
         var newScene = next.name;
         // The persistent player is moved to the respawn point before the new scene's camera is
         // bound to it.

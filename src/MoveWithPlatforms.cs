@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Meant to track the moving platform under the character; only exit clears the reference here.
+/// Tracks the moving platform under the character; exit clears the reference.
 /// </summary>
 public class MoveWithPlatforms : MonoBehaviour
 {
@@ -28,7 +28,10 @@ public class MoveWithPlatforms : MonoBehaviour
     public void OnFloorEnter(Collider2D other)
     {
         int layer = other.gameObject.layer;
-        LayerMask.NameToLayer("MovingPlatform");
+        if (layer == LayerMask.NameToLayer("MovingPlatform"))
+        {
+            other.gameObject.TryGetComponent(out refVel);
+        }
     }
 
     public void OnFloorExit(Collider2D other)

@@ -103,13 +103,12 @@ public class PlayerMovement : MonoBehaviour
             neg_movementX_t = 0;
         }
 
-        // Summed before the left-wall clear, so that clear only takes effect next frame.
-        movementX_t = pos_movementX_t + neg_movementX_t;
-
         if (onLeftWall)
         {
             neg_movementX_t = 0;
         }
+
+        movementX_t = pos_movementX_t + neg_movementX_t;
 
         // Jump counts as held for at most maxJumpTime seconds, after which the short-hop cut can
         // no longer apply.

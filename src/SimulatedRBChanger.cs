@@ -112,9 +112,9 @@ public class SimulatedRBChanger : MonoBehaviour, IChanger
         if (time >= 1)
         {
             t = changeTime;
-            // Simulate(true) is called again every frame after the forward pass ends, because t is
-            // clamped and mode stays Forward.
+            // The forward pass ends here, so the wall turns solid once; it stays so until a reset.
             Simulate(true);
+            mode = ChangeMode.None;
         }
     }
 
