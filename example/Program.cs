@@ -1,0 +1,279 @@
+// The start: Unity's part for the game's scripts, and no more. It registers the scenes, built from the
+// scripts with their fields set as the scene files would, runs frames, feeds the input, the contacts and
+// the death state's exit at the moments a player would cause them, and prints what the player sees.
+using System;
+using System.Linq;
+using Cinemachine;
+using TMPro;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.Rendering;
+using UnityEngine.Rendering.Universal;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+GameObject player = null, floor = null, leftWall = null, rightWall = null, ground = null, wall = null, platform = null,
+    ghost = null, sign = null, gate = null, inWall = null, pit = null, water = null, checkpoint = null, pauseMenu = null, door = null;
+MainMenuController menu = null, quit = null;
+Pause pause = null;
+TextMeshProUGUI deathsText = null, waterText = null;
+string[] levels = { "Level01", "Level02" };
+
+Host.AddScene("MainMenu", () =>
+{
+    Stage();
+    var controller = new GameObject("GameController");
+    controller.AddComponent<GameController>().Set("loadingScene", "Loading").Set("levels", levels);
+    controller.AddComponent<ChangerTimes>().changeTime = 4;
+    player = Solid("Player", new Vector2(0, 1), "Player");
+    player.tag = "Player";
+    var movement = player.AddComponent<PlayerMovement>();
+    player.AddComponent<Death>();
+    player.AddComponent<WaterCollector>();
+    floor = Sensor("FloorSensor", movement.OnFloorEnter, movement.OnFloorExit);
+    leftWall = Sensor("LeftWallSensor", movement.OnLeftWallEnter, movement.OnLeftWallExit);
+    rightWall = Sensor("RightWallSensor", movement.OnRightWallEnter, movement.OnRightWallExit);
+    // The sensors are the player's children in the scene file; with no parenting here they are kept with it.
+    Object.DontDestroyOnLoad(floor);
+    Object.DontDestroyOnLoad(leftWall);
+    Object.DontDestroyOnLoad(rightWall);
+    Solid("Spawn", new Vector2(0, 1)).AddComponent<Checkpoint>();
+    menu = new GameObject("StartButton").AddComponent<MainMenuController>();
+});
+Host.AddScene("Loading", () => new GameObject("LoadingScreen"));
+Host.AddScene("Level01", () =>
+{
+    Stage();
+    ground = Solid("Ground", new Vector2(0, 0), "Ground");
+    ground.AddComponent<SpriteRenderer>();
+    ground.AddComponent<MaterialChanger>();
+    wall = Solid("Wall", new Vector2(-5, 1), "Ground");
+    ghost = new GameObject("PlatformImpostor");
+    ghost.transform.position = new Vector2(8, 4);
+    ghost.transform.rotation = Quaternion.Euler(0, 0, 30);
+    ghost.transform.localScale = new Vector3(2, 1, 1);
+    ghost.AddComponent<SpriteRenderer>().size = new Vector2(3, 1);
+    var impostor = ghost.AddComponent<Impostor>();
+    platform = Solid("Platform", new Vector2(2, 0.5f), "MovingPlatform");
+    var platformRenderer = platform.AddComponent<SpriteRenderer>();
+    platformRenderer.color = new Color(0.8f, 0.3f, 0.2f);
+    impostor.Set("parent", platformRenderer);
+    platform.AddComponent<Changer>().Set("imposter", ghost.GetComponent<SpriteRenderer>());
+    platform.AddComponent<ReferenceVelocity>().Set("referencePoint", platform).Set("jumpMultiplier", 0.5f);
+    platform.AddComponent<ColorChanger>().Set("timeMode", TimeMode.Changer).Set("randomColorOffsetHSV", new Vector3(0.3f, 0, 0));
+    sign = new GameObject("Sign");
+    sign.AddComponent<SpriteRenderer>();
+    sign.AddComponent<StaticColorChanger>().Set("colorGradient", new Gradient
+    {
+        colorKeys = new[] { new GradientColorKey(Color.white, 0), new GradientColorKey(new Color(0.2f, 0.2f, 0.6f), 1) }
+    });
+    gate = Solid("Gate", new Vector2(6, 1));
+    gate.AddComponent<Rigidbody2D>();
+    gate.AddComponent<SpriteRenderer>();
+    var solidify = gate.AddComponent<SimulatedRBChanger>().Set("simLayer", "Ground").Set("notSimLayer", "Ghost");
+    inWall = Sensor("GateInside", solidify.OnTriggerInWallEnter, solidify.OnTriggerInWallExit);
+    new GameObject("PostProcessing").AddComponent<VolumeChanger>();
+    pit = Solid("Pit", new Vector2(3, -5));
+    pit.AddComponent<Deathzone>();
+    water = Solid("Water", new Vector2(8, 1), "Water");
+    water.AddComponent<SpriteRenderer>();
+    water.AddComponent<AudioSource>();
+    water.AddComponent<Water>();
+    checkpoint = Solid("Checkpoint", new Vector2(10, 0));
+    checkpoint.AddComponent<Checkpoint>().Set("resetPosition", new Vector2(0, 1));
+    pauseMenu = new GameObject("PauseMenu");
+    pauseMenu.SetActive(false);
+    pause = new GameObject("PauseButton").AddComponent<Pause>().Set("pauseMenu", pauseMenu);
+    door = Solid("Door", new Vector2(12, 1));
+    door.AddComponent<Teleporter>().Set("scene", "Level02");
+});
+Host.AddScene("Level02", () =>
+{
+    Stage();
+    new GameObject("GameController").AddComponent<GameController>().Set("loadingScene", "Loading").Set("levels", levels);
+    Solid("Start", new Vector2(0, 1)).AddComponent<Checkpoint>();
+    new GameObject("PostProcessing").AddComponent<VolumeChanger>();
+    quit = new GameObject("QuitButton").AddComponent<MainMenuController>();
+});
+
+// What the render pipeline and the Exit button's platform would do.
+VolumeManager.instance.stack = new VolumeStack();
+Application.quitting += () => Console.WriteLine("[J14 main menu] Exit: Application.Quit called, the game closes");
+SceneManager.LoadSceneAsync("MainMenu");
+Host.Frame();
+Show("J14 main menu", "menu up; Start pushed");
+menu.OnStartButtonPush();
+Host.Frame();
+Show("J15 scene change", $"through Loading; camera follows {Camera().Follow.gameObject.name}, looks at {Camera().LookAt.gameObject.name}");
+Show("J5 checkpoints", $"the first checkpoint found is the spawn: RespawnPos {GameController.Instance.RespawnPos}");
+Land(ground);
+
+Moves().OnMove(new InputAction.CallbackContext(InputActionPhase.Performed, 1));
+Host.Frames(5);
+Show("J1 run", "right held 0.1 s: speeding up");
+Host.Frames(20);
+Show("J1 run", $"right held 0.5 s: full speed; flipX {player.GetComponent<SpriteRenderer>().flipX}");
+Enter(rightWall, wall);
+Host.Frames(2);
+Show("J1 run", "right wall touched: no push into it");
+Exit(rightWall, wall);
+Moves().OnMove(new InputAction.CallbackContext(InputActionPhase.Performed, -1));
+Enter(leftWall, wall);
+Host.Frames(20);
+Show("J1 run", $"left held against a left wall: no push into it; flipX {player.GetComponent<SpriteRenderer>().flipX}");
+Exit(leftWall, wall);
+Moves().OnMove(new InputAction.CallbackContext(InputActionPhase.Canceled, 0));
+Host.Frames(15);
+Show("J1 run", "released: slowed to a stop");
+
+Moves().OnJump(new InputAction.CallbackContext(InputActionPhase.Started));
+Exit(floor, ground);
+Show("J2 jump", $"pressed on the floor: Jump trigger {Anim().GetBool("Jump")}");
+Host.Frames(5);
+Moves().OnJump(new InputAction.CallbackContext(InputActionPhase.Canceled));
+Show("J2 jump", "released while rising: the rise halves");
+Host.Frames(5);
+Show("J2 jump", "rising without jump held: damped to a stop");
+Body().velocity = new Vector2(0, -30);
+Host.Frame();
+Show("J2 jump", "a long fall (set as gravity would): capped");
+Moves().OnJump(new InputAction.CallbackContext(InputActionPhase.Started));
+Show("J2 jump", "pressed in the air: nothing");
+Land(ground);
+Show("J2 jump", $"landed standing: Run {Anim().GetBool("Run")}, Iddle {Anim().GetBool("Iddle")}");
+
+Exit(floor, ground);
+Land(platform);
+Host.Frames(3);
+var platformVelocity = platform.GetComponent<ReferenceVelocity>().Velocity;
+Show("J3 moving platforms", $"on the platform, moving {platformVelocity}: carried along");
+Moves().OnJump(new InputAction.CallbackContext(InputActionPhase.Started));
+Show("J3 moving platforms", "jump from the rising platform: boosted");
+Moves().OnJump(new InputAction.CallbackContext(InputActionPhase.Canceled));
+Exit(floor, platform);
+Host.Frames(2);
+Show("J3 moving platforms", "left it: no longer carried");
+Land(ground);
+
+Show("J6 water", $"before: {Changers()}");
+Enter(player, water);
+Show("J6 water", $"collected: sound {water.GetComponent<AudioSource>().isPlaying}, pickup {water.GetComponent<SpriteRenderer>().color}; tweens completed: {Changers()}");
+Enter(player, water);
+Show("J6 water", "touched again while re-arming: ignored");
+Host.Frames(12);
+Show("J7-J11 changers", $"rewound over resetTime, the platform's eased sequence still going back: {Changers()}");
+Host.Frames(35);
+Show("J7 transform changer", $"the platform is back at its start and sets off again: {Changers()}");
+Host.Frames(65);
+Show("J7-J11 changers", $"forward again, 2 s in: {Changers()}");
+
+Enter(inWall, player);
+Host.Frames(110);
+Show("J10 solidifying wall", $"the player stood inside as it turned solid: {Changers()}; Death trigger {Anim().GetBool("Death")}");
+Host.Frames(60);
+Show("J10 solidifying wall", "it stays solid: the player died once");
+Show("J6 water", $"re-armed and blinked: pickup {water.GetComponent<SpriteRenderer>().color}");
+Moves().OnMove(new InputAction.CallbackContext(InputActionPhase.Performed, 1));
+Host.Frames(5);
+Show("J4 death and respawn", $"movement locked: lockMovement {Moves().lockMovement}");
+new DeathAnimationBehaviour().OnStateExit(Anim(), default, 0);
+Exit(inWall, player);
+Moves().OnMove(new InputAction.CallbackContext(InputActionPhase.Canceled, 0));
+Host.Frames(15);
+Show("J4 death and respawn", $"death state left: at RespawnPos, lockMovement {Moves().lockMovement}");
+
+Enter(checkpoint, player);
+Show("J5 checkpoints", $"DYNAMIC checkpoint at {(Vector2)checkpoint.transform.position} touched: RespawnPos {GameController.Instance.RespawnPos}");
+Enter(pit, player);
+Host.Frame();
+Show("J4 death and respawn", $"fell in the pit: lockMovement {Moves().lockMovement}");
+new DeathAnimationBehaviour().OnStateExit(Anim(), default, 0);
+Show("J4 death and respawn", "respawned at the checkpoint");
+
+pause.OnPauseBTN(new InputAction.CallbackContext(InputActionPhase.Started));
+var platformAt = (Vector2)platform.transform.position;
+Host.Frames(10);
+Show("J13 pause", $"paused: menu shown {pauseMenu.activeSelf}, timeScale {Time.timeScale}, platform at {platformAt} then {(Vector2)platform.transform.position} 10 frames on");
+pause.OnPauseBTN(new InputAction.CallbackContext(InputActionPhase.Performed));
+pause.OnPauseBTN(new InputAction.CallbackContext(InputActionPhase.Started));
+Show("J13 pause", $"resumed: menu shown {pauseMenu.activeSelf}, timeScale {Time.timeScale}");
+
+Enter(door, player);
+int subscribed = ChangerTimes.Instance.changers.Count(changer => changer != null);
+Host.Frame();
+Show("J15 scene change", $"teleported: player at RespawnPos; camera follows {Camera().Follow.gameObject.name}; "
+    + $"GameControllers {Object.FindObjectsOfType<GameController>().Length}; changers subscribed {subscribed} on arrival, "
+    + $"{ChangerTimes.Instance.changers.Count(changer => changer != null)} once Level02's started");
+
+var deathScreen = GameObject.FindWithTag("DeathScreen").GetComponent<CanvasGroup>();
+GameController.Instance.StartBackgroundChange();
+for (int i = 0; i < 3; i++)
+{
+    Host.Frames(17);
+    Show("J16 death-screen fade", $"alpha {deathScreen.alpha:F3}");
+}
+quit.OnExitButtonPush();
+
+Rigidbody2D Body() => player.GetComponent<Rigidbody2D>();
+
+Animator Anim() => player.GetComponent<Animator>();
+
+PlayerMovement Moves() => player.GetComponent<PlayerMovement>();
+
+GameObject Solid(string name, Vector2 position, string layer = "Default")
+{
+    var go = new GameObject(name) { layer = LayerMask.NameToLayer(layer) };
+    go.transform.position = position;
+    go.AddComponent<Collider2D>();
+    return go;
+}
+
+GameObject Sensor(string name, Action<Collider2D> enter, Action<Collider2D> exit)
+{
+    var sensor = new GameObject(name);
+    var trigger = sensor.AddComponent<Trigger>();
+    trigger.onEnterAction.AddListener(enter);
+    trigger.onExitAction.AddListener(exit);
+    return sensor;
+}
+
+// The camera, the death screen and the HUD that each scene holds.
+void Stage()
+{
+    new GameObject("Camera").AddComponent<CinemachineVirtualCamera>();
+    new GameObject("DeathScreen") { tag = "DeathScreen" }.AddComponent<CanvasGroup>().alpha = 0;
+    deathsText = new GameObject("Deaths").AddComponent<TextMeshProUGUI>();
+    waterText = new GameObject("WaterCount").AddComponent<TextMeshProUGUI>();
+    new GameObject("HUD").AddComponent<UIUpdater>().Set("deaths", deathsText).Set("water", waterText);
+}
+
+CinemachineVirtualCamera Camera() => Object.FindObjectOfType<CinemachineVirtualCamera>();
+
+void Enter(GameObject at, GameObject other) => at.SendMessage("OnTriggerEnter2D", other.GetComponent<Collider2D>());
+
+void Exit(GameObject at, GameObject other) => at.SendMessage("OnTriggerExit2D", other.GetComponent<Collider2D>());
+
+// The collision solver's part: the player stops falling on top of what it lands on, and the floor sensor touches it.
+void Land(GameObject on)
+{
+    player.transform.position = new Vector2(player.transform.position.x, on.transform.position.y + 1);
+    Body().velocity = new Vector2(Body().velocity.x, 0);
+    Enter(floor, on);
+}
+
+string Changers()
+{
+    var t = platform.transform;
+    var stack = VolumeManager.instance.stack;
+    return $"platform at {(Vector2)t.position} turned {t.rotation.eulerAngles.z:F1} scale {(Vector2)t.localScale} size {platform.GetComponent<SpriteRenderer>().size} "
+        + $"colour {platform.GetComponent<SpriteRenderer>().color}; imposter shown {ghost.activeSelf}; sign {sign.GetComponent<SpriteRenderer>().color}; "
+        + $"ground _Change_T {ground.GetComponent<SpriteRenderer>().material.GetFloat("_Change_T"):F3}; "
+        + $"vignette {stack.GetComponent<Vignette>().intensity.value:F3} grain {stack.GetComponent<FilmGrain>().intensity.value:F3}; "
+        + $"gate simulated {gate.GetComponent<Rigidbody2D>().simulated}";
+}
+
+void Show(string job, string what)
+{
+    Console.WriteLine($"[{job}] {SceneManager.GetActiveScene().name}: player {(Vector2)player.transform.position} velocity {Body().velocity}, "
+        + $"HUD deaths {deathsText.text} water {waterText.text} | {what}");
+}
