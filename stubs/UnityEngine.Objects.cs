@@ -96,7 +96,7 @@ namespace UnityEngine
             activeSelf = value;
             if (value && scene != SceneManager.building)
             {
-                components.ForEach(Host.Wake);
+                components.ToList().ForEach(Host.Wake);
             }
         }
 
