@@ -11,6 +11,7 @@ using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
+using static Scenery;
 
 GameObject player = null, floor = null, leftWall = null, rightWall = null, ground = null, wall = null, platform = null,
     ghost = null, sign = null, gate = null, inWall = null, pit = null, water = null, checkpoint = null, pauseMenu = null, door = null;
@@ -25,14 +26,7 @@ Host.AddScene("MainMenu", () =>
     var controller = new GameObject("GameController");
     controller.AddComponent<GameController>().Set("loadingScene", "Loading").Set("levels", levels);
     controller.AddComponent<ChangerTimes>().changeTime = 4;
-    player = Solid("Player", new Vector2(0, 1), "Player");
-    player.tag = "Player";
-    var movement = player.AddComponent<PlayerMovement>();
-    player.AddComponent<Death>();
-    player.AddComponent<WaterCollector>();
-    floor = Sensor("FloorSensor", movement.OnFloorEnter, movement.OnFloorExit);
-    leftWall = Sensor("LeftWallSensor", movement.OnLeftWallEnter, movement.OnLeftWallExit);
-    rightWall = Sensor("RightWallSensor", movement.OnRightWallEnter, movement.OnRightWallExit);
+    (player, floor, leftWall, rightWall) = Player(new Vector2(0, 1));
     // The sensors are the player's children in the scene file; with no parenting here they are kept with it.
     Object.DontDestroyOnLoad(floor);
     Object.DontDestroyOnLoad(leftWall);
@@ -220,23 +214,6 @@ Animator Anim() => player.GetComponent<Animator>();
 
 PlayerMovement Moves() => player.GetComponent<PlayerMovement>();
 
-GameObject Solid(string name, Vector2 position, string layer = "Default")
-{
-    var go = new GameObject(name) { layer = LayerMask.NameToLayer(layer) };
-    go.transform.position = position;
-    go.AddComponent<Collider2D>();
-    return go;
-}
-
-GameObject Sensor(string name, Action<Collider2D> enter, Action<Collider2D> exit)
-{
-    var sensor = new GameObject(name);
-    var trigger = sensor.AddComponent<Trigger>();
-    trigger.onEnterAction.AddListener(enter);
-    trigger.onExitAction.AddListener(exit);
-    return sensor;
-}
-
 // The camera, the death screen and the HUD that each scene holds.
 void Stage()
 {
@@ -248,10 +225,6 @@ void Stage()
 }
 
 CinemachineVirtualCamera Camera() => Object.FindObjectOfType<CinemachineVirtualCamera>();
-
-void Enter(GameObject at, GameObject other) => at.SendMessage("OnTriggerEnter2D", other.GetComponent<Collider2D>());
-
-void Exit(GameObject at, GameObject other) => at.SendMessage("OnTriggerExit2D", other.GetComponent<Collider2D>());
 
 // The collision solver's part: the player stops falling on top of what it lands on, and the floor sensor touches it.
 void Land(GameObject on)

@@ -6,6 +6,7 @@ using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Scenery;
 
 /// <summary>
 /// One test a job, J1-J16 of shared/PLAN.md, through the scripts as the game's scenes join them.
@@ -361,6 +362,6 @@ public class JobTests : World
         gate.AddComponent<Rigidbody2D>();
         gate.AddComponent<SpriteRenderer>();
         var changer = gate.AddComponent<SimulatedRBChanger>().Set("simLayer", "Ground").Set("notSimLayer", "Ghost");
-        return (gate, Sensor(changer.OnTriggerInWallEnter, changer.OnTriggerInWallExit));
+        return (gate, Sensor("GateInside", changer.OnTriggerInWallEnter, changer.OnTriggerInWallExit));
     }
 }

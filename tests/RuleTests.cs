@@ -3,6 +3,7 @@ using UnityEngine.InputSystem;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 using Xunit;
+using static Scenery;
 
 /// <summary>
 /// The faults F1-F4 of shared/PLAN.md, then the rules and branches the jobs rest on.

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Scenery;
 
 // The engine's state is static, so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -41,14 +42,7 @@ public abstract class World
             var controller = new GameObject("GameController");
             controller.AddComponent<GameController>().Set("loadingScene", "Loading").Set("levels", levels ?? new string[0]);
             controller.AddComponent<ChangerTimes>().changeTime = 1;
-            player = Solid("Player", new Vector2(0, 1), "Player");
-            player.tag = "Player";
-            var movement = player.AddComponent<PlayerMovement>();
-            player.AddComponent<Death>();
-            player.AddComponent<WaterCollector>();
-            floor = Sensor(movement.OnFloorEnter, movement.OnFloorExit);
-            leftWall = Sensor(movement.OnLeftWallEnter, movement.OnLeftWallExit);
-            rightWall = Sensor(movement.OnRightWallEnter, movement.OnRightWallExit);
+            (player, floor, leftWall, rightWall) = Player(new Vector2(0, 1));
             ground = Solid("Ground", Vector2.zero, "Ground");
             Solid("Spawn", new Vector2(0, 1)).AddComponent<Checkpoint>();
             more?.Invoke();
@@ -64,22 +58,6 @@ public abstract class World
         new GameObject("DeathScreen") { tag = "DeathScreen" }.AddComponent<CanvasGroup>().alpha = 0;
     }
 
-    protected static GameObject Solid(string name, Vector2 position, string layer = "Default")
-    {
-        var go = new GameObject(name) { layer = LayerMask.NameToLayer(layer) };
-        go.transform.position = position;
-        go.AddComponent<Collider2D>();
-        return go;
-    }
-
-    protected static GameObject Sensor(Action<Collider2D> enter, Action<Collider2D> exit)
-    {
-        var trigger = new GameObject("Sensor").AddComponent<Trigger>();
-        trigger.onEnterAction.AddListener(enter);
-        trigger.onExitAction.AddListener(exit);
-        return trigger.gameObject;
-    }
-
     protected static GameObject Pickup(string layer = "Water")
     {
         var water = Solid("Water", new Vector2(3, 1), layer);
@@ -88,10 +66,6 @@ public abstract class World
         water.AddComponent<Water>();
         return water;
     }
-
-    protected static void Enter(GameObject at, GameObject other) => at.SendMessage("OnTriggerEnter2D", other.GetComponent<Collider2D>());
-
-    protected static void Exit(GameObject at, GameObject other) => at.SendMessage("OnTriggerExit2D", other.GetComponent<Collider2D>());
 
     protected static InputAction.CallbackContext Input(InputActionPhase phase, float value = 0) => new InputAction.CallbackContext(phase, value);
 
