@@ -44,7 +44,7 @@ public class Changer : MonoBehaviour, IChanger
         }
 
         //Save values
-        startPos = transform.position;
+        startPos = transform.localPosition;
         startScale = transform.localScale;
         startRot = transform.localRotation;
         _sr = GetComponent<SpriteRenderer>();
@@ -100,8 +100,11 @@ public class Changer : MonoBehaviour, IChanger
 
     private void OnDestroy()
     {
-        // This kills every DOTween tween in the game, not just this object's sequence.
-        DOTween.KillAll(false);
+        // Only this object's sequence is killed; other objects' tweens run on.
+        if (sequence != null)
+        {
+            sequence.Kill();
+        }
     }
 
     /// <summary>
@@ -158,15 +161,15 @@ public class Changer : MonoBehaviour, IChanger
         // only the forward part.
         if (instant)
         {
-            transform.position = startPos;
+            transform.localPosition = startPos;
             transform.localScale = startScale;
-            transform.rotation = startRot;
+            transform.localRotation = startRot;
         }
         else
         {
             // Non-instant reset: the object tweens back to its saved start state over resetTime,
             // and the forward part is appended after it.
-            sequence.Append(transform.DORotate(new Vector3(0f, 0f, startRot.eulerAngles.z), resetTime, RotateMode.Fast))
+            sequence.Append(transform.DOLocalRotate(new Vector3(0f, 0f, startRot.eulerAngles.z), resetTime, RotateMode.Fast))
                 .Join(transform.DOLocalMove(startPos.ToVec3(0f), resetTime))
                 .Join(transform.DOScale(startScale.ToVec3(0f), resetTime))
                 .Join(_sr.DOSize(startSpriteSize, resetTime));

@@ -30,9 +30,9 @@ public class Impostor : MonoBehaviour
 
         changer = parent.gameObject.GetComponent<Changer>();
         changer.finalPosition = transform.localPosition;
-        // The imposter's scale is multiplied into the current finalScale part by part, so with
-        // finalScale (1,1) and an imposter scale of (2,3) the result is (2,3).
-        changer.finalScale = changer.finalScale.MultParts(transform.localScale);
+        // The imposter's scale is copied as is, as the Changer's Start does, so a Start that runs
+        // again gives the same finalScale.
+        changer.finalScale = transform.localScale;
         changer.finalRotation = transform.rotation.eulerAngles.z;
     }
 

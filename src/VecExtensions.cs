@@ -37,9 +37,8 @@ public static class VecExtensions
         return vec;
     }
 
-    public static Vector3 WithAlpha(this Vector3 vec, float a)
+    public static Vector4 WithAlpha(this Vector3 vec, float a)
     {
-        // A Vector4 result is implicitly converted back to Vector3, dropping the alpha.
         return new Vector4(vec.x, vec.y, vec.z, a);
     }
 
@@ -65,13 +64,8 @@ public static class VecExtensions
     }
 
     /// <summary>
-    /// Part-by-part product, e.g. (1,2) by (3,4) gives (3,8).
+    /// Part-by-part product, e.g. (1,2,3) by (3,4,5) gives (3,8,15).
     /// </summary>
-    public static Vector2 MultParts(this Vector2 vec, Vector2 other)
-    {
-        return new Vector2(vec.x * other.x, vec.y * other.y);
-    }
-
     public static Vector3 MultParts(this Vector3 vec, Vector3 other)
     {
         return new Vector3(vec.x * other.x, vec.y * other.y, vec.z * other.z);

@@ -198,6 +198,11 @@ namespace DG.Tweening
             });
         }
 
+        /// <summary>
+        /// With no parenting here, local angles are the world ones.
+        /// </summary>
+        public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode) => target.DORotate(endValue, duration, mode);
+
         static Tweener To(Func<Vector3> get, Action<Vector3> set, Vector3 endValue, float duration)
         {
             return new Tweener(duration, () =>

@@ -135,16 +135,18 @@ public class JobTests : World
         GameObject platform = null, ghost = null, water = null;
         Level(() =>
         {
+            // The Changer starts before its impostor: the impostor's Start must not compound the scale.
+            platform = new GameObject("Platform");
+            platform.transform.position = new Vector2(1, 1);
+            var renderer = platform.AddComponent<SpriteRenderer>();
+            var changer = platform.AddComponent<Changer>();
             ghost = new GameObject("Impostor");
             ghost.transform.position = new Vector2(4, 2);
             ghost.transform.rotation = Quaternion.Euler(0, 0, 90);
             ghost.transform.localScale = new Vector3(2, 3, 1);
             ghost.AddComponent<SpriteRenderer>().size = new Vector2(3, 1);
-            var impostor = ghost.AddComponent<Impostor>();
-            platform = new GameObject("Platform");
-            platform.transform.position = new Vector2(1, 1);
-            impostor.Set("parent", platform.AddComponent<SpriteRenderer>());
-            platform.AddComponent<Changer>().Set("imposter", ghost.GetComponent<SpriteRenderer>());
+            changer.Set("imposter", ghost.GetComponent<SpriteRenderer>());
+            ghost.AddComponent<Impostor>().Set("parent", renderer);
             water = Pickup();
         });
         var body = platform.transform;
@@ -164,6 +166,7 @@ public class JobTests : World
         }
         Assert.InRange(nearest, 1f, 1.1f);
         At(new Vector2(5, 3), body.position);
+        At(new Vector2(2, 3), body.localScale);
     }
 
     [Fact]
