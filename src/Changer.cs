@@ -51,7 +51,7 @@ public class Changer : MonoBehaviour, IChanger
         startSpriteSize = _sr.size;
 
         // Subscribing lets ChangerTimes rewind this object when water is collected.
-        ChangerTimes.Instance.Subrscribe(this);
+        ChangerTimes.Instance.Subscribe(this);
 
         //Set imposter values
         finalPosition = imposter.transform.localPosition;

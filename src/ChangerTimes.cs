@@ -11,18 +11,18 @@ public class ChangerTimes : MonoBehaviour
     public List<IChanger> changers = new List<IChanger>();
 
     /// <summary>
-    /// The returned index is the token for Unsubrscribe; entries are only set to null, never
+    /// The returned index is the token for Unsubscribe; entries are only set to null, never
     /// removed, so the indices stay valid.
     /// </summary>
-    public int Subrscribe(IChanger changer)
+    public int Subscribe(IChanger changer)
     {
         changers.Add(changer);
         return changers.Count - 1;
     }
 
-    public void Unsubrscribe(int changer)
+    public void Unsubscribe(int index)
     {
-        changers[changer] = null;
+        changers[index] = null;
     }
 
     private void Awake()
@@ -31,14 +31,14 @@ public class ChangerTimes : MonoBehaviour
     }
 
     /// <summary>
-    /// Unsubscribes the changers of the scene that was left, keeping their slots as Unsubrscribe does;
+    /// Unsubscribes the changers of the scene that was left, keeping their slots as Unsubscribe does;
     /// the new scene's subscribe in their Start.
     /// </summary>
     public void OnSceneChange()
     {
         for (int i = 0; i < changers.Count; i++)
         {
-            Unsubrscribe(i);
+            Unsubscribe(i);
         }
     }
 

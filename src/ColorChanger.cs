@@ -32,7 +32,7 @@ public class ColorChanger : MonoBehaviour, IChanger
     // Start is called before the first frame update
     void Start()
     {
-        ChangerTimes.Instance.Subrscribe(this);
+        ChangerTimes.Instance.Subscribe(this);
         setTime();
         resetMovement(true);
     }

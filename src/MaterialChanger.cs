@@ -28,7 +28,7 @@ public class MaterialChanger : MonoBehaviour, IChanger
     // Start is called before the first frame update
     void Start()
     {
-        ChangerTimes.Instance.Subrscribe(this);
+        ChangerTimes.Instance.Subscribe(this);
         setTime();
         resetMovement(true);
     }

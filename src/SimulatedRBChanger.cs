@@ -35,7 +35,7 @@ public class SimulatedRBChanger : MonoBehaviour, IChanger
     // Start is called before the first frame update
     void Start()
     {
-        ChangerTimes.Instance.Subrscribe(this);
+        ChangerTimes.Instance.Subscribe(this);
         setTime();
         resetMovement(true);
     }

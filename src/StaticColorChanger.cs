@@ -23,7 +23,7 @@ public class StaticColorChanger : MonoBehaviour, IChanger
     // Start is called before the first frame update
     void Start()
     {
-        ChangerTimes.Instance.Subrscribe(this);
+        ChangerTimes.Instance.Subscribe(this);
         setTime();
         resetMovement(true);
     }

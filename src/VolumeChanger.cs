@@ -21,7 +21,7 @@ public class VolumeChanger : MonoBehaviour, IChanger
     private void Start()
     {
         // Registers with ChangerTimes so ResetMovement can be triggered from there.
-        ChangerTimes.Instance.Subrscribe(this);
+        ChangerTimes.Instance.Subscribe(this);
         SetTime();
         // Starts at t = 1 in Backward mode, so the first frame drops effects to zero and then
         // begins ramping forward.
