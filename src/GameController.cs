@@ -51,7 +51,6 @@ public partial class GameController : MonoBehaviour
     {
         // Compares whole names; a scene that is not a level gives -1.
         currentScene = Array.FindIndex(levels, (string level) => level == next.name);
-        var newScene = next.name;
         // The persistent player is moved to the respawn point before the new scene's camera is
         // bound to it.
         player.transform.position = RespawnPos;
