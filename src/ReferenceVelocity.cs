@@ -4,7 +4,7 @@ public class ReferenceVelocity : MonoBehaviour
 {
     [SerializeField] GameObject referencePoint;
     [SerializeField] float jumpMultiplier = 1f;
-    Vector2 last_transform;
+    Vector2 lastPosition;
 
     Vector2 velocity;
 
@@ -16,15 +16,15 @@ public class ReferenceVelocity : MonoBehaviour
     {
         // Seeded from the start position so the first FixedUpdate does not report a jump from the
         // origin.
-        last_transform = referencePoint.transform.position.ToVec2();
+        lastPosition = referencePoint.transform.position.ToVec2();
     }
 
     private void FixedUpdate()
     {
-        Vector2 current_transform = referencePoint.transform.position.ToVec2();
+        Vector2 currentPosition = referencePoint.transform.position.ToVec2();
         // Finite-difference velocity over one physics step: a move of 0.1 with a fixedDeltaTime of
         // 0.02 gives 5 units per second.
-        velocity = (current_transform - last_transform) / Time.fixedDeltaTime;
-        last_transform = current_transform;
+        velocity = (currentPosition - lastPosition) / Time.fixedDeltaTime;
+        lastPosition = currentPosition;
     }
 }
