@@ -92,110 +92,110 @@ Host.AddScene("Level02", () =>
 
 // What the render pipeline and the Exit button's platform would do.
 VolumeManager.instance.stack = new VolumeStack();
-Application.quitting += () => Console.WriteLine("[J14 main menu] Exit: Application.Quit called, the game closes");
+Application.quitting += () => Console.WriteLine("[main menu] Exit: Application.Quit called, the game closes");
 SceneManager.LoadSceneAsync("MainMenu");
 Host.Frame();
-Show("J14 main menu", "menu up; Start pushed");
+Show("main menu", "menu up; Start pushed");
 menu.OnStartButtonPush();
 Host.Frame();
-Show("J15 scene change", $"through Loading; camera follows {Camera().Follow.gameObject.name}, looks at {Camera().LookAt.gameObject.name}");
-Show("J5 checkpoints", $"the first checkpoint found is the spawn: RespawnPos {GameController.Instance.RespawnPos}");
+Show("scene change", $"through Loading; camera follows {Camera().Follow.gameObject.name}, looks at {Camera().LookAt.gameObject.name}");
+Show("checkpoints", $"the first checkpoint found is the spawn: RespawnPos {GameController.Instance.RespawnPos}");
 Land(ground);
 
 Moves().OnMove(new InputAction.CallbackContext(InputActionPhase.Performed, 1));
 Host.Frames(5);
-Show("J1 run", "right held 0.1 s: speeding up");
+Show("run", "right held 0.1 s: speeding up");
 Host.Frames(20);
-Show("J1 run", $"right held 0.5 s: full speed; flipX {player.GetComponent<SpriteRenderer>().flipX}");
+Show("run", $"right held 0.5 s: full speed; flipX {player.GetComponent<SpriteRenderer>().flipX}");
 Enter(rightWall, wall);
 Host.Frames(2);
-Show("J1 run", "right wall touched: no push into it");
+Show("run", "right wall touched: no push into it");
 Exit(rightWall, wall);
 Moves().OnMove(new InputAction.CallbackContext(InputActionPhase.Performed, -1));
 Enter(leftWall, wall);
 Host.Frames(20);
-Show("J1 run", $"left held against a left wall: no push into it; flipX {player.GetComponent<SpriteRenderer>().flipX}");
+Show("run", $"left held against a left wall: no push into it; flipX {player.GetComponent<SpriteRenderer>().flipX}");
 Exit(leftWall, wall);
 Moves().OnMove(new InputAction.CallbackContext(InputActionPhase.Canceled, 0));
 Host.Frames(15);
-Show("J1 run", "released: slowed to a stop");
+Show("run", "released: slowed to a stop");
 
 Moves().OnJump(new InputAction.CallbackContext(InputActionPhase.Started));
 Exit(floor, ground);
-Show("J2 jump", $"pressed on the floor: Jump trigger {Anim().GetBool("Jump")}");
+Show("jump", $"pressed on the floor: Jump trigger {Anim().GetBool("Jump")}");
 Host.Frames(5);
 Moves().OnJump(new InputAction.CallbackContext(InputActionPhase.Canceled));
-Show("J2 jump", "released while rising: the rise halves");
+Show("jump", "released while rising: the rise halves");
 Host.Frames(5);
-Show("J2 jump", "rising without jump held: damped to a stop");
+Show("jump", "rising without jump held: damped to a stop");
 Body().velocity = new Vector2(0, -30);
 Host.Frame();
-Show("J2 jump", "a long fall (set as gravity would): capped");
+Show("jump", "a long fall (set as gravity would): capped");
 Moves().OnJump(new InputAction.CallbackContext(InputActionPhase.Started));
-Show("J2 jump", "pressed in the air: nothing");
+Show("jump", "pressed in the air: nothing");
 Land(ground);
-Show("J2 jump", $"landed standing: Run {Anim().GetBool("Run")}, Iddle {Anim().GetBool("Iddle")}");
+Show("jump", $"landed standing: Run {Anim().GetBool("Run")}, Iddle {Anim().GetBool("Iddle")}");
 
 Exit(floor, ground);
 Land(platform);
 Host.Frames(3);
 var platformVelocity = platform.GetComponent<ReferenceVelocity>().Velocity;
-Show("J3 moving platforms", $"on the platform, moving {platformVelocity}: carried along");
+Show("moving platforms", $"on the platform, moving {platformVelocity}: carried along");
 Moves().OnJump(new InputAction.CallbackContext(InputActionPhase.Started));
-Show("J3 moving platforms", "jump from the rising platform: boosted");
+Show("moving platforms", "jump from the rising platform: boosted");
 Moves().OnJump(new InputAction.CallbackContext(InputActionPhase.Canceled));
 Exit(floor, platform);
 Host.Frames(2);
-Show("J3 moving platforms", "left it: no longer carried");
+Show("moving platforms", "left it: no longer carried");
 Land(ground);
 
-Show("J6 water", $"before: {Changers()}");
+Show("water", $"before: {Changers()}");
 Enter(player, water);
-Show("J6 water", $"collected: sound {water.GetComponent<AudioSource>().isPlaying}, pickup {water.GetComponent<SpriteRenderer>().color}; tweens completed: {Changers()}");
+Show("water", $"collected: sound {water.GetComponent<AudioSource>().isPlaying}, pickup {water.GetComponent<SpriteRenderer>().color}; tweens completed: {Changers()}");
 Enter(player, water);
-Show("J6 water", "touched again while re-arming: ignored");
+Show("water", "touched again while re-arming: ignored");
 Host.Frames(12);
-Show("J7-J11 changers", $"rewound over resetTime, the platform's eased sequence still going back: {Changers()}");
+Show("changers", $"rewound over resetTime, the platform's eased sequence still going back: {Changers()}");
 Host.Frames(35);
-Show("J7 transform changer", $"the platform is back at its start and sets off again: {Changers()}");
+Show("transform changer", $"the platform is back at its start and sets off again: {Changers()}");
 Host.Frames(65);
-Show("J7-J11 changers", $"forward again, 2 s in: {Changers()}");
+Show("changers", $"forward again, 2 s in: {Changers()}");
 
 Enter(inWall, player);
 Host.Frames(110);
-Show("J10 solidifying wall", $"the player stood inside as it turned solid: {Changers()}; Death trigger {Anim().GetBool("Death")}");
+Show("solidifying wall", $"the player stood inside as it turned solid: {Changers()}; Death trigger {Anim().GetBool("Death")}");
 Host.Frames(60);
-Show("J10 solidifying wall", "it stays solid: the player died once");
-Show("J6 water", $"re-armed and blinked: pickup {water.GetComponent<SpriteRenderer>().color}");
+Show("solidifying wall", "it stays solid: the player died once");
+Show("water", $"re-armed and blinked: pickup {water.GetComponent<SpriteRenderer>().color}");
 Moves().OnMove(new InputAction.CallbackContext(InputActionPhase.Performed, 1));
 Host.Frames(5);
-Show("J4 death and respawn", $"movement locked: lockMovement {Moves().lockMovement}");
+Show("death and respawn", $"movement locked: lockMovement {Moves().lockMovement}");
 new DeathAnimationBehaviour().OnStateExit(Anim(), default, 0);
 Exit(inWall, player);
 Moves().OnMove(new InputAction.CallbackContext(InputActionPhase.Canceled, 0));
 Host.Frames(15);
-Show("J4 death and respawn", $"death state left: at RespawnPos, lockMovement {Moves().lockMovement}");
+Show("death and respawn", $"death state left: at RespawnPos, lockMovement {Moves().lockMovement}");
 
 Enter(checkpoint, player);
-Show("J5 checkpoints", $"DYNAMIC checkpoint at {(Vector2)checkpoint.transform.position} touched: RespawnPos {GameController.Instance.RespawnPos}");
+Show("checkpoints", $"DYNAMIC checkpoint at {(Vector2)checkpoint.transform.position} touched: RespawnPos {GameController.Instance.RespawnPos}");
 Enter(pit, player);
 Host.Frame();
-Show("J4 death and respawn", $"fell in the pit: lockMovement {Moves().lockMovement}");
+Show("death and respawn", $"fell in the pit: lockMovement {Moves().lockMovement}");
 new DeathAnimationBehaviour().OnStateExit(Anim(), default, 0);
-Show("J4 death and respawn", "respawned at the checkpoint");
+Show("death and respawn", "respawned at the checkpoint");
 
 pause.OnPauseBTN(new InputAction.CallbackContext(InputActionPhase.Started));
 var platformAt = (Vector2)platform.transform.position;
 Host.Frames(10);
-Show("J13 pause", $"paused: menu shown {pauseMenu.activeSelf}, timeScale {Time.timeScale}, platform at {platformAt} then {(Vector2)platform.transform.position} 10 frames on");
+Show("pause", $"paused: menu shown {pauseMenu.activeSelf}, timeScale {Time.timeScale}, platform at {platformAt} then {(Vector2)platform.transform.position} 10 frames on");
 pause.OnPauseBTN(new InputAction.CallbackContext(InputActionPhase.Performed));
 pause.OnPauseBTN(new InputAction.CallbackContext(InputActionPhase.Started));
-Show("J13 pause", $"resumed: menu shown {pauseMenu.activeSelf}, timeScale {Time.timeScale}");
+Show("pause", $"resumed: menu shown {pauseMenu.activeSelf}, timeScale {Time.timeScale}");
 
 Enter(door, player);
 int subscribed = ChangerTimes.Instance.changers.Count(changer => changer != null);
 Host.Frame();
-Show("J15 scene change", $"teleported: player at RespawnPos; camera follows {Camera().Follow.gameObject.name}; "
+Show("scene change", $"teleported: player at RespawnPos; camera follows {Camera().Follow.gameObject.name}; "
     + $"GameControllers {Object.FindObjectsOfType<GameController>().Length}; changers subscribed {subscribed} on arrival, "
     + $"{ChangerTimes.Instance.changers.Count(changer => changer != null)} once Level02's started");
 
@@ -204,7 +204,7 @@ GameController.Instance.StartBackgroundChange();
 for (int i = 0; i < 3; i++)
 {
     Host.Frames(17);
-    Show("J16 death-screen fade", $"alpha {deathScreen.alpha:F3}");
+    Show("death-screen fade", $"alpha {deathScreen.alpha:F3}");
 }
 quit.OnExitButtonPush();
 

@@ -9,12 +9,12 @@ using Xunit;
 using static Scenery;
 
 /// <summary>
-/// One test a job, J1-J16 of shared/PLAN.md, through the scripts as the game's scenes join them.
+/// One test a job, through the scripts as the game's scenes join them.
 /// </summary>
 public class JobTests : World
 {
     [Fact]
-    public void J1_Run_RampsToSpeedBothWaysAndFlips()
+    public void Run_RampsToSpeedBothWaysAndFlips()
     {
         Level();
         Moves.OnMove(Input(InputActionPhase.Performed, 1));
@@ -33,7 +33,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J2_Jump_FromTheFloor_ReleaseHalvesTheRise_ThenDamped()
+    public void Jump_FromTheFloor_ReleaseHalvesTheRise_ThenDamped()
     {
         Level();
         Host.Frame();
@@ -50,7 +50,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J3_MovingPlatform_CarriesThePlayer_BoostsTheJump_UntilLeft()
+    public void MovingPlatform_CarriesThePlayer_BoostsTheJump_UntilLeft()
     {
         GameObject platform = null;
         Level(() =>
@@ -74,7 +74,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J4_Deathzone_KillsAndLocks_StateExitRespawns()
+    public void Deathzone_KillsAndLocks_StateExitRespawns()
     {
         GameObject pit = null;
         Level(() => (pit = Solid("Pit", new Vector2(5, -5))).AddComponent<Deathzone>());
@@ -94,7 +94,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J5_FirstCheckpointIsTheSpawn_DynamicOneOffsetsFromItself()
+    public void FirstCheckpointIsTheSpawn_DynamicOneOffsetsFromItself()
     {
         GameObject checkpoint = null;
         Level(() => (checkpoint = Solid("Checkpoint", new Vector2(10, 2))).AddComponent<Checkpoint>().Set("resetPosition", new Vector2(0, 1)));
@@ -104,7 +104,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J6_Water_CountsRewindsChangers_IgnoredUntilRearmed_ThenBlinks()
+    public void Water_CountsRewindsChangers_IgnoredUntilRearmed_ThenBlinks()
     {
         GameObject water = null, sign = null;
         Level(() =>
@@ -130,7 +130,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J7_Changer_TweensToTheImpostorsPose_WaterCompletesItThenRewindsAndRepeats()
+    public void Changer_TweensToTheImpostorsPose_WaterCompletesItThenRewindsAndRepeats()
     {
         GameObject platform = null, ghost = null, water = null;
         Level(() =>
@@ -170,7 +170,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J8_ColorChangers_BlendToTheirTargets_AndBackOnReset()
+    public void ColorChangers_BlendToTheirTargets_AndBackOnReset()
     {
         GameObject tinted = null, painted = null;
         var baseColor = new Color(0.2f, 0.4f, 0.8f);
@@ -200,7 +200,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J9_MaterialChanger_RunsChangeT_UpOverChangeTime_DownOnReset()
+    public void MaterialChanger_RunsChangeT_UpOverChangeTime_DownOnReset()
     {
         GameObject sign = null;
         Level(() => (sign = new GameObject("Sign")).AddComponent<SpriteRenderer>().gameObject.AddComponent<MaterialChanger>());
@@ -215,7 +215,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J10_Wall_TurnsSolidAfterChangeTime_KillingThePlayerInside_ResetMakesItPassable()
+    public void Wall_TurnsSolidAfterChangeTime_KillingThePlayerInside_ResetMakesItPassable()
     {
         GameObject gate = null, inside = null;
         Level(() => (gate, inside) = Gate());
@@ -237,7 +237,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J11_VolumeChanger_RaisesEffectsAsTSquared_LowersThemOnReset()
+    public void VolumeChanger_RaisesEffectsAsTSquared_LowersThemOnReset()
     {
         Level(() => new GameObject("PostProcessing").AddComponent<VolumeChanger>());
         var stack = VolumeManager.instance.stack = new VolumeStack();
@@ -251,7 +251,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J12_Hud_ShowsDeathsAndWater_SkippingAnUnassignedText()
+    public void Hud_ShowsDeathsAndWater_SkippingAnUnassignedText()
     {
         TextMeshProUGUI deaths = null, water = null, deathsOnly = null;
         Level(() =>
@@ -272,7 +272,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J13_Pause_TogglesOnStartedOnly()
+    public void Pause_TogglesOnStartedOnly()
     {
         GameObject menu = null;
         Pause pause = null;
@@ -294,7 +294,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J14_MainMenu_StartLoadsTheStartRoom_ExitQuits()
+    public void MainMenu_StartLoadsTheStartRoom_ExitQuits()
     {
         MainMenuController menu = null;
         Level(() => menu = new GameObject("Menu").AddComponent<MainMenuController>(), "MainMenu");
@@ -308,7 +308,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J15_Teleporter_SwapsLevels_CarryingControllerAndPlayer()
+    public void Teleporter_SwapsLevels_CarryingControllerAndPlayer()
     {
         GameObject door = null;
         Level(() =>
@@ -340,7 +340,7 @@ public class JobTests : World
     }
 
     [Fact]
-    public void J16_DeathScreen_FadesInAsOneMinusRSquared()
+    public void DeathScreen_FadesInAsOneMinusRSquared()
     {
         Level();
         var screen = GameObject.FindWithTag("DeathScreen").GetComponent<CanvasGroup>();

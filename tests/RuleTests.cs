@@ -6,12 +6,12 @@ using Xunit;
 using static Scenery;
 
 /// <summary>
-/// The faults F1-F4 of shared/PLAN.md, then the rules and branches the jobs rest on.
+/// The faults mended in the scripts, then the rules and branches the jobs rest on.
 /// </summary>
 public class RuleTests : World
 {
     [Fact]
-    public void F1_BothWalls_StopThePushIntoThem()
+    public void BothWalls_StopThePushIntoThem()
     {
         Level();
         Enter(leftWall, ground);
@@ -26,7 +26,7 @@ public class RuleTests : World
     }
 
     [Fact]
-    public void F2_Wall_TurnsSolidOncePerForwardPass_KillingThePlayerInsideOnce()
+    public void Wall_TurnsSolidOncePerForwardPass_KillingThePlayerInsideOnce()
     {
         GameObject inside = null;
         Level(() => (_, inside) = JobTests.Gate());
@@ -39,14 +39,14 @@ public class RuleTests : World
     }
 
     [Fact]
-    public void F3_SceneNamesShorterThanTwelve_StillPlaceThePlayerAndBindTheCamera()
+    public void SceneNamesShorterThanTwelve_StillPlaceThePlayerAndBindTheCamera()
     {
         Level(name: "Level01", levels: new[] { "Level01", "Level02" });
         Assert.Same(player.transform, Object.FindObjectOfType<Cinemachine.CinemachineVirtualCamera>().Follow);
     }
 
     [Fact]
-    public void F4_ALevelsOwnGameController_DestroysItself_AndSceneChangesGoOn()
+    public void ALevelsOwnGameController_DestroysItself_AndSceneChangesGoOn()
     {
         Level();
         Host.AddScene("Next", () =>
